@@ -4,7 +4,7 @@
  */
 using System;
 using Xunit;
-public class PikinajaConfigurationAliasesTests{static string Set(string name,string? value){Environment.SetEnvironmentVariable(name,value);return name;}
+public class PikinajaConfigurationAliasesTests{static void Set(string name,string value){Environment.SetEnvironmentVariable(name,value);}
 [Fact]public void ResolvesTheCanonicalValue(){Set("PIKINAJA_T1","a");Assert.Equal("a",PikinajaConfigurationAliases.Resolve("PIKINAJA_T1","PARKSAFE_T1"));}
 /// <summary>
 /// Canonical only, legacy only, both equal, neither, and whitespace-only values.
