@@ -28,10 +28,10 @@ private static long Add(long value,long count){return value>long.MaxValue-count?
 private bool Exact(string text){int length=frameLength;if(length>0&&frame[length-1]==13)length--;if(lineTooLong||length!=text.Length)return false;for(int index=0;index<length;index++)if(frame[index]!=(byte)text[index])return false;return true;}
 /// <summary>
 /// A prep line starts once the frame holds exactly the 14 bytes "PIKINAJA_PREP=". Its remaining
-/// bytes go to prep, up to 2048. At the next LF the line counts only if it is non-empty and fits. A
-/// second prep line marks the stream invalid.
+/// bytes go to prep, up to 2048. At the next LF the line counts only if it fits and is non-empty
+/// once one trailing CR is left aside. A second prep line marks the stream invalid.
 /// </summary>
-private void FrameByte(byte value){if(value==10){if(prepLine){if(lineTooLong||prepLength==0||prep==null)invalid=true;else prepCount++;}else{if(Exact("PIKINAJA_DU_INSTALL"))installRequested=true;if(Exact("PIKINAJA_CLEANUP_BOUND"))cleanupBound=true;}frameLength=0;lineTooLong=false;prepLine=false;return;}if(prepLine){if(prepLength<prep.Length&&!lineTooLong)prep[prepLength++]=value;else lineTooLong=true;return;}if(frameLength<frame.Length){frame[frameLength++]=value;if(frameLength>framePeak)framePeak=frameLength;}else lineTooLong=true;if(prep!=null&&frameLength==14&&Exact("PIKINAJA_PREP=")){if(prepCount!=0){invalid=true;lineTooLong=true;}prepLine=true;prepLength=0;}}
+private void FrameByte(byte value){if(value==10){if(prepLine){if(lineTooLong||prepLength==0||prepLength==1&&prep[0]==13||prep==null)invalid=true;else prepCount++;}else{if(Exact("PIKINAJA_DU_INSTALL"))installRequested=true;if(Exact("PIKINAJA_CLEANUP_BOUND"))cleanupBound=true;}frameLength=0;lineTooLong=false;prepLine=false;return;}if(prepLine){if(prepLength<prep.Length&&!lineTooLong)prep[prepLength++]=value;else lineTooLong=true;return;}if(frameLength<frame.Length){frame[frameLength++]=value;if(frameLength>framePeak)framePeak=frameLength;}else lineTooLong=true;if(prep!=null&&frameLength==14&&Exact("PIKINAJA_PREP=")){if(prepCount!=0){invalid=true;lineTooLong=true;}prepLine=true;prepLength=0;}}
 /// <summary>
 /// Succeeds only with no error and exactly one non-empty prep line. The value is decoded as strict
 /// UTF-8 after one trailing CR is removed.
